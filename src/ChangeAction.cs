@@ -1,0 +1,9 @@
+namespace delayedExec
+{
+    enum ChangeAction
+    {
+        None,
+        Delete,
+        Add
+    }
+}
