@@ -6,30 +6,26 @@ namespace delayedExec
 {
     static class Program
     {
-        static void ReadStartup(RegistryKey root, string user, List<CommandInfo> items)
+        static List<CommandInfo> ReadStartup()
         {
-            using (RegistryKey runNode = root.OpenSubKey(CommandInfo.StartupRegistryPath))
-            {
-                if (runNode == null)
-                    return;
-                foreach (string title in runNode.GetValueNames())
-                {
-                    CommandInfo item = CommandInfo.FromRegistry(runNode, title, user);
-                    if (item != null)
-                        items.Add(item);
-                }
-            }
+            List<CommandInfo> items = new List<CommandInfo>();
+            foreach (RegistryKey root in new[] { Registry.LocalMachine, Registry.CurrentUser })
+                using (RegistryKey runNode = root.OpenSubKey(CommandInfo.StartupRegistryPath))
+                    if (runNode != null)
+                        foreach (string title in runNode.GetValueNames())
+                        {
+                            CommandInfo item = CommandInfo.FromRegistry(runNode, title, root == Registry.LocalMachine ? null : Environment.UserName);
+                            if (item != null)
+                                items.Add(item);
+                        }
+            return items;
         }
 
         public static void Main(string[] args)
         {
-            List<CommandInfo> items = new List<CommandInfo>();
-            ReadStartup(Registry.LocalMachine, null, items);
-            ReadStartup(Registry.CurrentUser, Environment.UserName, items);
-
             if (args.Length == 0)
             {
-                foreach (CommandInfo item in items)
+                foreach (CommandInfo item in ReadStartup())
                     Console.WriteLine("{0}\t{1}\t{2}\t{3}", item.Title, item.User ?? "all users", item.Command, item.Arguments);
             }
             else if (args[0] == "add" && (args.Length == 3 || args.Length == 4 && args[3] == "all"))
@@ -43,7 +39,7 @@ namespace delayedExec
             }
             else if (args[0] == "delete" && args.Length == 2)
             {
-                foreach (CommandInfo item in items)
+                foreach (CommandInfo item in ReadStartup())
                     if (item.Title == args[1])
                     {
                         item.RegistryAction = ChangeAction.Delete;
