@@ -31,7 +31,7 @@ namespace delayedExec
             item.User = user;
 
             string command = (string)runNode.GetValue(title), arguments = null;
-            int argpos = command.ToLower().LastIndexOf(".exe");
+            int argpos = command.ToLower().IndexOf(".exe");
             try
             {
                 // A quoted path ends in .exe"; stepping past the closing quote keeps it with the
@@ -42,7 +42,7 @@ namespace delayedExec
             }
             catch { }
 
-            // Splits only when text follows the last ".exe"; "C:\a.exe /min" gives command
+            // Splits only when text follows the first ".exe"; "C:\a.exe /min" gives command
             // "C:\a.exe" and arguments "/min". Without ".exe" the whole string stays the command.
             if (argpos >= 0 && argpos + 4 < command.Length)
             {
@@ -70,7 +70,7 @@ namespace delayedExec
                         using (RegistryKey runNode = Registry.LocalMachine.OpenSubKey(StartupRegistryPath, true))
                             runNode.DeleteValue(RegistryTitle);
                     }
-                    else
+                    else if (User == Environment.UserName)
                     {
                         using (RegistryKey runNode = Registry.CurrentUser.OpenSubKey(StartupRegistryPath, true))
                             runNode.DeleteValue(RegistryTitle);

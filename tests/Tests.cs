@@ -50,6 +50,8 @@ public class Tests : IDisposable
     public void DeleteRemovesTheEntryOnce()
     {
         User.SetValue("dxA", "C:\\a.exe");
+        new CommandInfo { RegistryTitle = "dxA", User = "someone else", RegistryAction = ChangeAction.Delete }.ApplyRegistryChange();
+        Assert.NotNull(User.GetValue("dxA"));
         Main("delete", "dxA");
         Assert.Null(User.GetValue("dxA"));
         Main("delete", "dxA");
