@@ -16,7 +16,7 @@ namespace delayedExec
         public string RegistryTitle;
         public string User; // null for all users
         public bool Disabled;
-        public delayedExec.ChangeAction RegistryAction;
+        public ChangeAction RegistryAction;
 
 
         public static CommandInfo FromRegistry(RegistryKey runNode, string title, string user)
